@@ -38,10 +38,10 @@ namespace WaveSplitterFramework
             }
 
             // Generate the paths of the new L and R wave files.
-            var newL = Path.Combine(path.Replace(FilesHelper.GetFileName(path), "L_" + FilesHelper.GetFileName(path).Split('.')[0] + ".wav"));
+            var newL = Path.Combine(path.Replace(FilesHelper.GetFileName(path), "L_" + Path.GetFileNameWithoutExtension(FilesHelper.GetFileName(path)) + ".wav"));
             // Only the file name part is swapped, so both outputs land beside the source;
             // "song.mp3" gives "L_song.wav" and "R_song.wav".
-            var newR = Path.Combine(path.Replace(FilesHelper.GetFileName(path), "R_" + FilesHelper.GetFileName(path).Split('.')[0] + ".wav"));
+            var newR = Path.Combine(path.Replace(FilesHelper.GetFileName(path), "R_" + Path.GetFileNameWithoutExtension(FilesHelper.GetFileName(path)) + ".wav"));
 
             // Delete the L and R files, if they exist.
             if (File.Exists(newL))
@@ -62,13 +62,21 @@ namespace WaveSplitterFramework
             {
                 // The converted copy is 16 kHz, two channels, A-law, written under a temp name
                 // with ".wav" appended.
-                newPath = FilesHelper.ReEncodeWave(path, Path.GetTempFileName() + ".wav", 16000, 2);
+                var tempPath = Path.GetTempFileName();
+                newPath = FilesHelper.ReEncodeWave(path, tempPath + ".wav", 16000, 2);
+                File.Delete(tempPath);
             }
 
             // Split the two channels into new files.
             FilesHelper.MuteWaveChannel(newPath, newL, "r");
             // The right output mutes the left channel, then downmixes to one channel.
             FilesHelper.MuteWaveChannel(newPath, newR, "l");
+
+            // The converted temp copy is no longer needed once both outputs are written.
+            if (newPath != path)
+            {
+                File.Delete(newPath);
+            }
         }
     }
 }

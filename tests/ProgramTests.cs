@@ -63,16 +63,18 @@ namespace WaveSplitterFramework.Tests
         }
 
         [Theory]
-        [InlineData("wav", 44100)]
-        [InlineData("mp3", 16000)]
-        public void StereoFileIsSplitIntoLeftAndRight(string extension, int rate)
+        [InlineData("song.wav", "L_song.wav", "R_song.wav", 44100)]
+        [InlineData("song.mp3", "L_song.wav", "R_song.wav", 16000)]
+        [InlineData("music/my.song.wav", "music/L_my.song.wav", "music/R_my.song.wav", 44100)]
+        public void StereoFileIsSplitIntoLeftAndRight(string name, string left, string right, int rate)
         {
-            WriteWave("song.wav", 2);
-            if (extension == "mp3")
+            Directory.CreateDirectory("music");
+            WriteWave(Path.ChangeExtension(name, "wav"), 2);
+            if (name == "song.mp3")
                 Process.Start(new ProcessStartInfo("ffmpeg", "-loglevel error -i song.wav song.mp3") { UseShellExecute = false }).WaitForExit();
-            Run("song." + extension);
-            Assert.True(Peak("L_song.wav", rate) > 0.1f);
-            Assert.True(Peak("R_song.wav", rate) < 0.01f);
+            Run(name);
+            Assert.True(Peak(left, rate) > 0.1f);
+            Assert.True(Peak(right, rate) < 0.01f);
         }
 
         [Fact]

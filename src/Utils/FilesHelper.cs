@@ -7,11 +7,11 @@ namespace WaveSplitterFramework.Utils
     public static class FilesHelper
     {
         /// <summary>
-        /// Splits on backslash only, so a path with forward slashes comes back whole.
+        /// Returns the text after the last backslash or forward slash.
         /// </summary>
         public static string GetFileName(string path)
         {
-            string[] pathParts = path.Split('\\');
+            string[] pathParts = path.Split('\\', '/');
             return pathParts[pathParts.Length - 1];
         }
 
@@ -45,7 +45,7 @@ namespace WaveSplitterFramework.Utils
 
         private static void RunProcess(string program, string arguments)
         {
-            var process = new Process()
+            using (var process = new Process()
             {
                 StartInfo =
                 {
@@ -55,11 +55,16 @@ namespace WaveSplitterFramework.Utils
                     CreateNoWindow = true,
                 },
                 EnableRaisingEvents = true,
-            };
-
-            process.Start();
-            // Blocks until the converter exits; its exit code is never read.
-            process.WaitForExit();
+            })
+            {
+                process.Start();
+                // Blocks until the converter exits; a failed run stops the program.
+                process.WaitForExit();
+                if (process.ExitCode != 0)
+                {
+                    throw new InvalidOperationException($"{program} failed with exit code {process.ExitCode}.");
+                }
+            }
         }
     }
 }
