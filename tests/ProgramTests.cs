@@ -16,7 +16,7 @@ namespace WaveSplitterFramework.Tests
             Directory.SetCurrentDirectory(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName);
         }
 
-        // Runs the program's Main as the README starts it, on a bare file name, and returns what it printed.
+        // Runs the program's Main as the README starts it and returns what it printed.
         static string Run(params string[] args)
         {
             var output = new StringWriter();
