@@ -38,10 +38,10 @@ namespace WaveSplitterFramework
             }
 
             // Generate the paths of the new L and R wave files.
-            var newL = Path.Combine(path.Replace(FilesHelper.GetFileName(path), "L_" + Path.GetFileNameWithoutExtension(FilesHelper.GetFileName(path)) + ".wav"));
+            var newL = path.Replace(FilesHelper.GetFileName(path), "L_" + Path.GetFileNameWithoutExtension(FilesHelper.GetFileName(path)) + ".wav");
             // Only the file name part is swapped, so both outputs land beside the source;
             // "song.mp3" gives "L_song.wav" and "R_song.wav".
-            var newR = Path.Combine(path.Replace(FilesHelper.GetFileName(path), "R_" + Path.GetFileNameWithoutExtension(FilesHelper.GetFileName(path)) + ".wav"));
+            var newR = path.Replace(FilesHelper.GetFileName(path), "R_" + Path.GetFileNameWithoutExtension(FilesHelper.GetFileName(path)) + ".wav");
 
             // Delete the L and R files, if they exist.
             if (File.Exists(newL))
